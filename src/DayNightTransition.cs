@@ -73,7 +73,11 @@ public class DayNightTransition : MonoBehaviour
     private bool _isWaitingForNightTrigger;
     private bool _nightTriggerReceived;
 
-    public bool IsNightPhase => _currentPhase == DayPhase.Night;
+    /// <summary>
+    /// True while the light holds Night, until the continue trigger is taken; not during the fade
+    /// into Morning that follows.
+    /// </summary>
+    public bool IsNightPhase => _isWaitingForNightTrigger;
 
     private void Awake()
     {
