@@ -61,7 +61,7 @@ public abstract class Play : IDisposable
 
     private static void Walk(int axis, float target)
     {
-        for (float left = Delta(axis, target); Math.Abs(left) > 0.55f; left = Delta(axis, target))
+        for (float left = Delta(axis, target), frame = 0; Math.Abs(left) > 0.55f && frame < 500; left = Delta(axis, target), frame++)
         {
             float direction = Math.Sign(left);
             Engine.Axes(axis == 0 ? direction : 0f, axis == 1 ? direction : 0f);
