@@ -21,15 +21,13 @@ namespace UnityEngine
     public enum RigidbodyInterpolation2D
     {
         None,
-        Interpolate,
-        Extrapolate
+        Interpolate
     }
 
     public enum RenderMode
     {
         ScreenSpaceOverlay,
-        ScreenSpaceCamera,
-        WorldSpace
+        ScreenSpaceCamera
     }
 
     /// <summary>Game time: 50 fixed frames a second.</summary>

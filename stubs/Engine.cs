@@ -31,8 +31,8 @@ namespace UnityEngine
         internal static float horizontal;
         internal static float vertical;
 
-        public static int FrameCount { get; private set; }
-        public static bool SceneStarted { get; private set; }
+        internal static int FrameCount { get; private set; }
+        internal static bool SceneStarted { get; private set; }
         public static bool QuitRequested { get; internal set; }
         public static string SceneName { get; private set; }
 

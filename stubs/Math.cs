@@ -69,7 +69,6 @@ namespace UnityEngine
             this.z = z;
         }
 
-        public static Vector3 zero => new Vector3(0f, 0f, 0f);
         public static Vector3 right => new Vector3(1f, 0f, 0f);
 
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t)

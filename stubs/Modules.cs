@@ -48,9 +48,6 @@ namespace UnityEngine.Rendering.Universal
     {
         public enum LightType
         {
-            Parametric,
-            Freeform,
-            Sprite,
             Point,
             Global
         }

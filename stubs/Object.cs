@@ -15,8 +15,7 @@ namespace UnityEngine
 
     public enum FindObjectsSortMode
     {
-        None,
-        InstanceID
+        None
     }
 
     /// <summary>The base of every engine object; a destroyed one compares equal to null.</summary>
@@ -89,7 +88,6 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public bool activeSelf { get; internal set; } = true;
         public Transform transform => (Transform)components[0];
-        public GameObject gameObject => this;
 
         public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         internal bool live => inScene && !destroyed && Engine.SceneStarted;
@@ -126,7 +124,7 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
-        public Component AddComponent(Type type)
+        internal Component AddComponent(Type type)
         {
             foreach (RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
