@@ -62,7 +62,7 @@ public static class Program
                     break;
             }
         }
-        catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException || e is NullReferenceException)
+        catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException)
         {
             Console.WriteLine("Cannot " + line.Trim() + ": " + e.Message);
         }
