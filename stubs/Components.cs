@@ -165,8 +165,7 @@ namespace UnityEngine
         public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera camera, out Vector2 localPoint)
         {
             Vector3 world = new Vector3(screenPoint.x, screenPoint.y, rect.position.z);
-            Quaternion r = rect.rotation;
-            localPoint = new Quaternion(-r.x, -r.y, -r.z, r.w) * (world - rect.position);
+            localPoint = Quaternion.Inverse(rect.rotation) * (world - rect.position);
             return true;
         }
     }

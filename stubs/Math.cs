@@ -117,6 +117,8 @@ namespace UnityEngine
             return Axis(1, y) * Axis(0, x) * Axis(2, z);
         }
 
+        internal static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
+
         public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
         {
             t = Mathf.Clamp01(t);
