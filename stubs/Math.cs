@@ -153,7 +153,7 @@ namespace UnityEngine
 
         public static Vector3 operator *(Quaternion q, Vector3 v)
         {
-            Quaternion p = q * new Quaternion(v.x, v.y, v.z, 0f) * new Quaternion(-q.x, -q.y, -q.z, q.w);
+            Quaternion p = q * new Quaternion(v.x, v.y, v.z, 0f) * Inverse(q);
             return new Vector3(p.x, p.y, p.z);
         }
 
