@@ -32,7 +32,7 @@ public class GameManager : MonoBehaviour
     public bool IsPlayerDefending { get; private set; }
     public bool IsHomeDefenseActive => IsNight && IsPlayerDefending;
 
-    private bool h2Enabled;
+    private bool h2Enabled = true;
     private InHome inHome;
 
     private void Awake()
@@ -189,7 +189,7 @@ public class GameManager : MonoBehaviour
     private void SetH2ObjectsActive(bool active)
     {
         // Caches the last requested state so the objects are toggled only on a change, not every
-        // frame.
+        // frame. It starts true so that the first request, Awake's hide, is applied to the scene.
         if (h2Enabled == active)
         {
             return;

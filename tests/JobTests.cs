@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Rendering.Universal;
@@ -134,6 +135,19 @@ public class JobTests : Play
         Assert.False(Shown("H2"));
         Engine.Run(3f);
         Assert.Equal(hits, Logged("Window hit!"));
+    }
+
+    [Fact]
+    public void H2_objects_left_shown_in_the_scene_are_hidden_by_day()
+    {
+        Engine.RegisterScene("H2Shown", () =>
+        {
+            typeof(Scenes).GetMethod("BuildSample", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            Find("H2").SetActive(true);
+        });
+        Engine.LoadScene("H2Shown");
+        Engine.Run(0.5f);
+        Assert.False(Shown("H2"));
     }
 
     [Fact]
