@@ -219,9 +219,12 @@ public class Window : MonoBehaviour
 
         _isBoardsActive = true;
         // The fresh barricade starts at full strength, and the window also gains bonus hit points;
-        // with the defaults 5 becomes 10.
+        // with the defaults 5 becomes 10. Broken glass gains none, so it stays broken.
         _currentBoardsHitPoints = boardsHitPoints;
-        windowHitPoints += boardsWindowHitPointBonus;
+        if (windowHitPoints > 0)
+        {
+            windowHitPoints += boardsWindowHitPointBonus;
+        }
         UpdateGlassSprite();
         ApplyBoardsState();
         UpdateInteractionHint();

@@ -332,6 +332,13 @@ public class JobTests : Play
         Assert.Equal(("glass_cracked", 2), (glass.sprite.name, Field<Window>("Window", "windowHitPoints")));
         RunUntil(() => glass.sprite.name == "glass_broken", 60f);
         Assert.Equal(0, Field<Window>("Window", "windowHitPoints"));
+        for (int board = 0; board < 3; board++)
+        {
+            Get<Inventory>("Player").AddItem(Item.ItemType.Board);
+        }
+
+        Engine.Press(KeyCode.E);
+        Assert.Equal(("glass_broken", 0), (glass.sprite.name, Field<Window>("Window", "windowHitPoints")));
     }
 
     [Fact]
