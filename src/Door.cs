@@ -41,7 +41,7 @@ public class Door : MonoBehaviour
             DoorClosed.SetActive(false);
             // Which open sprite is shown depends on whether InHome reports the player inside; with
             // no InHome in the scene, the inside-open sprite is used.
-            if (inHome != null && inHome.IsPlayerInside)
+            if (inHome != null && InHome.IsPlayerInAnyHome)
             {
                 DoorOpen.SetActive(true);
                 if (gameManager != null && gameManager.IsPlayerDefending)

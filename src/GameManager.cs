@@ -169,7 +169,7 @@ public class GameManager : MonoBehaviour
 
     private void DefendHome()
     {
-        bool isPlayerInsideHome = inHome != null && inHome.IsPlayerInside;
+        bool isPlayerInsideHome = inHome != null && InHome.IsPlayerInAnyHome;
 
         // Hides the enemy only on the frame the player first enters; it is deactivated, not
         // destroyed, and stays hidden until EndNight destroys it.

@@ -151,6 +151,20 @@ public class JobTests : Play
     }
 
     [Fact]
+    public void A_second_home_is_defended_and_opening_its_door_ends_the_game()
+    {
+        Object.Instantiate(Find("Home"), new Vector3(8f, 6f, 0f), Quaternion.identity);
+        Object.Instantiate(Find("Door"), new Vector3(11f, 6f, 0f), Quaternion.identity);
+        WalkTo(10.5f, 6f);
+        RunUntil(() => (bool)Field<GameManager>("GameManager", "IsNight"), 20f);
+        Engine.Frame();
+        Engine.Press(KeyCode.E);
+        Assert.Equal(1, Logged("Player is defending the home!"));
+        Assert.True(Shown("Door(Clone)/DoorOpen"));
+        Assert.Equal(1, Logged("GameOver"));
+    }
+
+    [Fact]
     public void Enemy_walks_at_the_player_faces_it_waits_in_range_then_destroys_it()
     {
         RunUntil(() => Object.FindFirstObjectByType<Enemy>() != null, 20f);
