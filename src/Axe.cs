@@ -145,9 +145,9 @@ public class Axe : MonoBehaviour
         }
 
         bool shouldBeVisible = playerInventory.AxeCount > 0;
-        // Skips SetActive when nothing changed. _isAxeVisible starts false, so with no axe the
-        // object keeps whatever active state the scene gave it.
-        if (shouldBeVisible == _isAxeVisible)
+        // Skips SetActive when nothing changed, compared with the object's own state so that an
+        // axe the scene left shown is hidden while none is owned.
+        if (shouldBeVisible == axeObject.activeSelf)
         {
             return;
         }
