@@ -119,6 +119,14 @@ public class JobTests : Play
     [Fact]
     public void Defending_the_home_hides_the_enemy_shows_h2_and_attacks_the_window_until_left()
     {
+        Engine.RegisterScene("H2Shown", () =>
+        {
+            typeof(Scenes).GetMethod("BuildSample", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            Find("H2").SetActive(true);
+        });
+        Engine.LoadScene("H2Shown");
+        Engine.Run(0.5f);
+        Assert.False(Shown("H2"));
         WalkTo(-8f, 0f);
         RunUntil(() => (bool)Field<GameManager>("GameManager", "IsNight"), 20f);
         Assert.Empty(Object.FindObjectsByType<Enemy>(FindObjectsInactive.Exclude, FindObjectsSortMode.None));
@@ -135,33 +143,6 @@ public class JobTests : Play
         Assert.False(Shown("H2"));
         Engine.Run(3f);
         Assert.Equal(hits, Logged("Window hit!"));
-    }
-
-    [Fact]
-    public void H2_objects_left_shown_in_the_scene_are_hidden_by_day()
-    {
-        Engine.RegisterScene("H2Shown", () =>
-        {
-            typeof(Scenes).GetMethod("BuildSample", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-            Find("H2").SetActive(true);
-        });
-        Engine.LoadScene("H2Shown");
-        Engine.Run(0.5f);
-        Assert.False(Shown("H2"));
-    }
-
-    [Fact]
-    public void A_second_home_is_defended_and_opening_its_door_ends_the_game()
-    {
-        Object.Instantiate(Find("Home"), new Vector3(8f, 6f, 0f), Quaternion.identity);
-        Object.Instantiate(Find("Door"), new Vector3(11f, 6f, 0f), Quaternion.identity);
-        WalkTo(10.5f, 6f);
-        RunUntil(() => (bool)Field<GameManager>("GameManager", "IsNight"), 20f);
-        Engine.Frame();
-        Engine.Press(KeyCode.E);
-        Assert.Equal(1, Logged("Player is defending the home!"));
-        Assert.True(Shown("Door(Clone)/DoorOpen"));
-        Assert.Equal(1, Logged("GameOver"));
     }
 
     [Fact]
@@ -296,6 +277,13 @@ public class JobTests : Play
         Engine.Press(KeyCode.E);
         Assert.True(Shown("Door/DoorOpen"));
         Assert.Equal(1, Logged("GameOver"));
+        Object.Instantiate(Find("Home"), new Vector3(8f, 6f, 0f), Quaternion.identity);
+        Object.Instantiate(Find("Door"), new Vector3(11f, 6f, 0f), Quaternion.identity);
+        WalkTo(10.5f, 6f);
+        Engine.Press(KeyCode.E);
+        Assert.Equal(2, Logged("Player is defending the home!"));
+        Assert.True(Shown("Door(Clone)/DoorOpen"));
+        Assert.Equal(2, Logged("GameOver"));
     }
 
     [Fact]
