@@ -90,7 +90,7 @@ public class Window : MonoBehaviour
             {
                 TryBarricadeWithBoards();
             }
-            else if (!_isCurtainsDestroyed)
+            else
             {
                 ToggleCurtains();
             }
