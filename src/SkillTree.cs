@@ -56,12 +56,9 @@ public class SkillTree : MonoBehaviour
                 trigger.triggers = new List<EventTrigger.Entry>();
             }
 
-            // A per-iteration copy so each listener is tied to its own entry.
-            SkillEntry capturedEntry = entry;
-
             AddEventTriggerListener(trigger, EventTriggerType.PointerEnter, _ =>
             {
-                ShowTooltip(capturedEntry);
+                ShowTooltip(entry);
             });
 
             AddEventTriggerListener(trigger, EventTriggerType.PointerExit, _ =>
@@ -71,7 +68,7 @@ public class SkillTree : MonoBehaviour
 
             targetButton.onClick.AddListener(() =>
             {
-                TryUnlockSkill(capturedEntry);
+                TryUnlockSkill(entry);
             });
         }
     }
