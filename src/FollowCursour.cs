@@ -33,8 +33,7 @@ public class FollowCursour : MonoBehaviour
             return;
         }
 
-        Vector2 targetPosition = GetTargetAnchoredPosition();
-        _rectTransform.anchoredPosition = targetPosition;
+        _rectTransform.anchoredPosition = GetTargetAnchoredPosition();
     }
 
     public void SetTarget(RectTransform target)
